@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -17,5 +19,11 @@ static class Machine
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
         Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs, "bin") + ":" + stubs + ":" + Path0);
         return appData;
+    }
+
+    public static void EndStandIns()
+    {
+        foreach (Process p in Process.GetProcessesByName("MonaServer").Concat(Process.GetProcessesByName("obs64")))
+            using (p) { p.Kill(); p.WaitForExit(); }
     }
 }

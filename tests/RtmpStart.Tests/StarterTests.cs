@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -47,11 +46,7 @@ public class StarterTests
             Assert.Null(Starter.GetDevices(out off));
             Assert.Equal("server_off", off);
         }
-        finally
-        {
-            foreach (Process p in Process.GetProcessesByName("MonaServer").Concat(Process.GetProcessesByName("obs64")))
-                using (p) { p.Kill(); p.WaitForExit(); }
-        }
+        finally { Machine.EndStandIns(); }
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,5 +40,20 @@ public class WindowTests
             click.Invoke(flags[0], new object[] { EventArgs.Empty });
             Assert.Equal(new[] { "Запустить снова", "Остановить сервер" }, buttons.Select(b => b.Text));
         }
+    }
+
+    [Fact]
+    public void ClosingWindowDuringStartThrowsNothing()
+    {
+        Machine.Fresh();
+        try
+        {
+            var form = new MainForm();
+            form.Shown += (s, e) => form.Close();
+            form.Show();
+            for (int i = 0; i < 50 && !Starter.IsRunning("obs64"); i++) Thread.Sleep(100);
+            Assert.True(Starter.IsRunning("obs64"));
+        }
+        finally { Machine.EndStandIns(); }
     }
 }

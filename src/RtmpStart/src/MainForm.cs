@@ -220,7 +220,7 @@ internal sealed class MainForm : Form
         {
             string error;
             Starter.Device[] list = Starter.GetDevices(out error);
-            BeginInvoke(new Action(delegate
+            Post(new Action(delegate
             {
                 fetchingDevices = false;
                 if (IsDisposed) return;
@@ -269,7 +269,7 @@ internal sealed class MainForm : Form
         ThreadPool.QueueUserWorkItem(delegate
         {
             Starter.StopServer();
-            BeginInvoke(new Action(() =>
+            Post(new Action(() =>
             {
                 if (IsDisposed) return;
                 retry.Enabled = true;
@@ -294,13 +294,13 @@ internal sealed class MainForm : Form
             {
                 Action<string, string> onStep = delegate(string id, string text)
                 {
-                    BeginInvoke(new Action(() => Set(id, text)));
+                    Post(new Action(() => Set(id, text)));
                 };
                 Starter.Run(onStep);
             }
             catch (Exception ex)
             {
-                BeginInvoke(new Action(() =>
+                Post(new Action(() =>
                 {
                     hint.ForeColor = Ui.Bad;
                     hint.Text = ex.Message.Replace("\n", " ");
@@ -308,7 +308,7 @@ internal sealed class MainForm : Form
             }
             finally
             {
-                BeginInvoke(new Action(() =>
+                Post(new Action(() =>
                 {
                     retry.Enabled = true;
                     retry.Invalidate();
@@ -316,5 +316,11 @@ internal sealed class MainForm : Form
                 }));
             }
         });
+    }
+
+    void Post(Action action)
+    {
+        try { BeginInvoke(action); }
+        catch (InvalidOperationException) { }
     }
 }
