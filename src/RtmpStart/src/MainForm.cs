@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 
