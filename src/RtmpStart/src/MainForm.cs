@@ -218,12 +218,12 @@ internal sealed class MainForm : Form
         {
             string error;
             Starter.Device[] list = Starter.GetDevices(out error);
-            Post(new Action(delegate
+            Post(delegate
             {
                 fetchingDevices = false;
                 if (IsDisposed) return;
                 ShowDevices(list, error);
-            }));
+            });
         });
     }
 
@@ -267,13 +267,13 @@ internal sealed class MainForm : Form
         ThreadPool.QueueUserWorkItem(delegate
         {
             Starter.StopServer();
-            Post(new Action(() =>
+            Post(() =>
             {
                 if (IsDisposed) return;
                 retry.Enabled = true;
                 retry.Invalidate();
                 RefreshLive();
-            }));
+            });
         });
     }
 
@@ -290,28 +290,24 @@ internal sealed class MainForm : Form
         {
             try
             {
-                Action<string, string> onStep = delegate(string id, string text)
-                {
-                    Post(new Action(() => Set(id, text)));
-                };
-                Starter.Run(onStep);
+                Starter.Run((id, code) => Post(() => Set(id, code)));
             }
             catch (Exception ex)
             {
-                Post(new Action(() =>
+                Post(() =>
                 {
                     hint.ForeColor = Ui.Bad;
                     hint.Text = ex.Message.Replace("\n", " ");
-                }));
+                });
             }
             finally
             {
-                Post(new Action(() =>
+                Post(() =>
                 {
                     retry.Enabled = true;
                     retry.Invalidate();
                     RefreshLive();
-                }));
+                });
             }
         });
     }
