@@ -10,14 +10,14 @@ using Xunit;
 // Points ApplicationData (XDG_CONFIG_HOME under Mono) at a new temp folder and puts the stand-ins first on PATH.
 static class Machine
 {
-    public static readonly string Path0 = Environment.GetEnvironmentVariable("PATH");
+    public static readonly string OriginalPath = Environment.GetEnvironmentVariable("PATH");
 
     public static string Fresh([CallerFilePath] string source = null)
     {
         string stubs = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "stubs"));
         string appData = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
-        Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs, "bin") + ":" + stubs + ":" + Path0);
+        Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs, "bin") + ":" + stubs + ":" + OriginalPath);
         return appData;
     }
 

@@ -59,6 +59,6 @@ public class StarterTests
             Assert.Contains("MonaServer", Assert.Throws<Exception>(() => Run()).Message);
             Assert.Equal(new[] { "obs=no_profile", "adb=missing" }, steps);
         }
-        finally { Environment.SetEnvironmentVariable("PATH", Machine.Path0); }
+        finally { Environment.SetEnvironmentVariable("PATH", Machine.OriginalPath); }
     }
 }
